@@ -81,7 +81,7 @@ public class MenuUI : MonoBehaviour
         Globals.IsHQ = hq;
         if (hq && (Screen.width != Globals.NativeWidth) && (Screen.height != Globals.NativeHeight))
         {
-            Screen.SetResolution(Screen.width, Screen.height, true);
+            Screen.SetResolution(Globals.NativeWidth, Globals.NativeHeight, true);
         }
         else if ((!hq) && (Screen.width == Globals.NativeWidth) && (Screen.height == Globals.NativeHeight))
         {
@@ -124,7 +124,7 @@ public class MenuUI : MonoBehaviour
         backBtnText1.text = GameLocalization.GetString(10);
         backBtnText2.text = GameLocalization.GetString(10);
         backBonus.text = GameLocalization.GetString(10);
-        dailyBonus.text = GameLocalization.GetString(37);
+        this.dailyBonus.text = GameLocalization.GetString(37);
         awardBackButton.text = GameLocalization.GetString(10);
         loadingTheStore.text = GameLocalization.GetString(26);
 
@@ -267,7 +267,7 @@ public class MenuUI : MonoBehaviour
         return prize;
     }
 
-    private void buyAppCallback(string inAppID, string receipt, bool succeeded)
+    public void buyAppCallback(string inAppID, string receipt, bool succeeded)
     {
 
         closeMsg.SetActive(true);
@@ -479,7 +479,7 @@ public class MenuUI : MonoBehaviour
         Globals.IsHQ = hq;
         if (hq && (Screen.width != Globals.NativeWidth) && (Screen.height != Globals.NativeHeight))
         {
-            Screen.SetResolution(Screen.width, Screen.height, true);
+            Screen.SetResolution(Globals.NativeWidth, Globals.NativeHeight, true);
         }
         else if ((!hq) && (Screen.width == Globals.NativeWidth) && (Screen.height == Globals.NativeHeight))
         {

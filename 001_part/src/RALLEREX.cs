@@ -353,7 +353,7 @@ public class RALLEREX : MonoBehaviour {
                                 PostInitialize(false);
                             }
 
-                            HTTPRequest request_ava = new HTTPRequest(new Uri("https://accounts.example/assets/upload/user_avatars/" + PlayerPrefs.GetString("st_avatar", "default")), true, false, (request3, response3) =>
+                            HTTPRequest request_ava = new HTTPRequest(new Uri(BuildConfig.STAvatars + PlayerPrefs.GetString("st_avatar", "default")), true, false, (request3, response3) =>
                             {
                                 try
                                 {

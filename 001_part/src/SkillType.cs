@@ -1,0 +1,6 @@
+public enum SkillType
+{
+    Kill,
+    Stun,
+    Slow
+}

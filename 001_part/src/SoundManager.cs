@@ -1,0 +1,5 @@
+public static class SoundManager
+{
+    public static bool SoundsEnabled;
+    public static bool MusicEnabled;
+}
