@@ -92,7 +92,7 @@ public static class Player
         {
             if (c is Text t && t.text.Length > 0) s.Append(Path(c.transform) + ": " + t.text + "\n");
             if (c is Toggle g) s.Append(Path(c.transform) + ": " + (g.isOn ? "on" : "off") + "\n");
-            if (c is Image i && i.sprite != null) s.Append(Path(c.transform) + ": image " + i.sprite.name + " " + i.sprite.rect.width + "x" + i.sprite.rect.height + "\n");
+            if (c is Image i && i.sprite != null) s.Append(Path(c.transform) + ": image " + i.sprite.rect.width + "x" + i.sprite.rect.height + "\n");
         }
         GameBase gb = Camera.main?.GetComponent<GameBase>();
         GameUI ui = UnityEngine.Object.FindObjectOfType<GameUI>();
