@@ -9,7 +9,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Each test starts with empty stored data and the engine's and game's statics reset.</summary>
-public abstract class GameTest
+public abstract class GameTest : IDisposable
 {
     protected readonly string dataPath = Directory.CreateTempSubdirectory().FullName;
 
@@ -23,6 +23,8 @@ public abstract class GameTest
         UnityPurchasing.TestPays = false;
         RALLEREX.STUserAvatar = null;
     }
+
+    public virtual void Dispose() => Directory.Delete(dataPath, true);
 
     protected static string Do(string command) => Player.Do(command);
     protected static string Show() => Player.Show();

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Each test talks to its own online service stand-in on a free loopback port.</summary>
-public class OnlineTests : GameTest, IDisposable
+public class OnlineTests : GameTest
 {
     readonly WebApplication service = OnlineService.Start("http://127.0.0.1:0");
     readonly HttpClient http = new HttpClient();
@@ -19,7 +19,11 @@ public class OnlineTests : GameTest, IDisposable
         BonusTaken();
     }
 
-    public void Dispose() => service.StopAsync().Wait();
+    public override void Dispose()
+    {
+        service.StopAsync().Wait();
+        base.Dispose();
+    }
 
     string Get(string path) => http.GetStringAsync(BuildConfig.STApi + path).Result;
 
