@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace BestHTTP
 {
-    public enum HTTPRequestStates { Initial, Queued, Processing, Finished, Error, Aborted, ConnectionTimedOut, TimedOut }
+    public enum HTTPRequestStates { Initial, Processing, Finished, Error, TimedOut }
 
     public delegate void OnRequestFinishedDelegate(HTTPRequest request, HTTPResponse response);
 

@@ -14,11 +14,10 @@ namespace GoogleMobileAds.Api
 
     public class InterstitialAd
     {
-        public readonly string adUnitId;
         bool loaded;
         public event EventHandler<EventArgs> OnAdClosed;
 
-        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+        public InterstitialAd(string adUnitId) { }
         public void LoadAd(AdRequest request) => loaded = true;
         public bool IsLoaded() => loaded;
 

@@ -136,7 +136,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 
-        public static void Destroy(Object obj) => Engine.destroyed.Add(obj as GameObject ?? ((Component)obj).gameObject);
+        public static void Destroy(Object obj) => Engine.destroyed.Add((GameObject)obj);
 
         public static T FindObjectOfType<T>() => Engine.Components().OfType<T>().FirstOrDefault();
 
@@ -301,9 +301,8 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
         public Rect rect;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect };
     }
 
     public struct Vector2
@@ -344,7 +343,6 @@ namespace UnityEngine
         public static Color white => new Color(1f, 1f, 1f);
         public static Color red => new Color(1f, 0f, 0f);
         public static Color green => new Color(0f, 1f, 0f);
-        public override string ToString() => $"RGBA({r:0.0}, {g:0.0}, {b:0.0}, {a:0.0})";
     }
 
     public struct Ray
