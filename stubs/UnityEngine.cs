@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine, which is not rebuilt: only the members the game's scripts call,
 // with the rules they rely on (Awake when an object first becomes active, Start before the first
-// Update, Destroy at the end of the frame, Instantiate copying a hierarchy as "name(Clone)",
-// coroutines, scaled time, a top-down raycast on box colliders, PlayerPrefs kept in a file).
+// Update, Destroy at the end of the frame, OnDestroy when the scene is unloaded, Instantiate
+// copying a hierarchy as "name(Clone)", coroutines, scaled time, a top-down raycast on box
+// colliders, PlayerPrefs kept in a file).
 // Nothing is drawn or played. Engine is the player's side: it holds the scenes and runs frames.
 using System;
 using System.Collections;
@@ -42,6 +43,7 @@ namespace UnityEngine
 
         public static void LoadScene(string name)
         {
+            foreach (Component c in roots.ToList().SelectMany(r => All(r.gameObject)).SelectMany(g => g.components).Where(c => c.awoken).ToList()) Call(c, "OnDestroy");
             roots.Clear();
             routines.Clear();
             loads.Clear();
@@ -90,6 +92,8 @@ namespace UnityEngine
 
         /// <summary>Every active object in the scene, parents before children.</summary>
         public static IEnumerable<GameObject> Active() => roots.ToList().SelectMany(r => Walk(r.gameObject));
+
+        static IEnumerable<GameObject> All(GameObject go) => new[] { go }.Concat(go.transform.children.ToList().SelectMany(c => All(c.gameObject)));
 
         static IEnumerable<GameObject> Walk(GameObject go) =>
             go.activeSelf ? new[] { go }.Concat(go.transform.children.ToList().SelectMany(c => Walk(c.gameObject))) : Enumerable.Empty<GameObject>();
@@ -408,9 +412,12 @@ namespace UnityEngine
         public static string persistentDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TowerDefence");
 
-        /// <summary>The renderer is not rebuilt: the shot is a blank PNG.</summary>
+        /// <summary>
+        /// The renderer is not rebuilt: the shot is a blank PNG. As on the phones the game is made
+        /// for, the file name is appended to persistentDataPath.
+        /// </summary>
         public static void CaptureScreenshot(string filename) =>
-            File.WriteAllBytes(filename, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR42mP4//8/AAX+Av4zEpUUAAAAAElFTkSuQmCC"));
+            File.WriteAllBytes(persistentDataPath + "/" + filename, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR42mP4//8/AAX+Av4zEpUUAAAAAElFTkSuQmCC"));
     }
 
     /// <summary>Kept in memory and written to a file under persistentDataPath by Save.</summary>

@@ -36,6 +36,10 @@ public class LevelTests : GameTest
         Assert.Equal(0f, Time.timeScale);
         Do("press GameUI.Resume4");
         Assert.Equal(1.5f, Time.timeScale);
+
+        int shown = GoogleMobileAds.Api.InterstitialAd.Shown;
+        for (int i = 0; i < 30; i++) { Do("press GameUI.Pause"); Do("press GameUI.Resume"); }
+        Assert.True(GoogleMobileAds.Api.InterstitialAd.Shown >= shown + 2);
     }
 
     [Fact]

@@ -21,9 +21,11 @@ public class MenuTests : GameTest
         Assert.Equal((853, 480), (Screen.width, Screen.height));
         Assert.Equal(25, Crystals);
 
+        PlayerPrefs.SetString("hq", "true");
         Player.Start("MainMenu");
         Assert.Null(Find("DailyBonusMenu"));
         Assert.Equal(25, Crystals);
+        Assert.Equal((1280, 720), (Screen.width, Screen.height));
     }
 
     [Fact]

@@ -67,13 +67,21 @@ private const float fpsMeasurePeriod = 0.5f;
     }
 
     /// <summary>
-    /// An interstitial can be shown only once, so the next one is loaded as soon as the current one
-    /// closes.
+    /// An interstitial can be shown only once, so as soon as the current one closes it is destroyed
+    /// and a new one is created and loaded.
     /// </summary>
     private void Interstitial_OnAdClosed(object sender, EventArgs e)
     {
-        GoogleMobileAds.Api.AdRequest request = new GoogleMobileAds.Api.AdRequest.Builder().Build();
-        this.interstitial.LoadAd(request);
+        this.interstitial.Destroy();
+        RequestInterstitial();
+    }
+
+    private void OnDestroy()
+    {
+        if (this.interstitial != null)
+        {
+            this.interstitial.Destroy();
+        }
     }
 
     void Start ()
@@ -514,11 +522,11 @@ public void RescueMe()
     public void Screenshot()
     {
         Click();
-        string savepath = Application.persistentDataPath + "/";
         // The file is named "TD year-month-day hour;minute.png" without zero padding. Two shots
         // taken in the same minute overwrite each other. A semicolon is used because some
-        // platforms forbid ':' in file names.
-        Application.CaptureScreenshot(savepath + "TD " + System.DateTime.Now.Year.ToString()
+        // platforms forbid ':' in file names. On phones the engine saves it under
+        // Application.persistentDataPath itself.
+        Application.CaptureScreenshot("TD " + System.DateTime.Now.Year.ToString()
             + "-" + System.DateTime.Now.Month.ToString()
             + "-" + System.DateTime.Now.Day.ToString()
             + " " + System.DateTime.Now.Hour.ToString()

@@ -95,7 +95,7 @@ public class RALLEREX : MonoBehaviour {
     public void Auth()
     {
         GameObject.Find("Click").GetComponent<AudioSource>().Play();
-        HTTPRequest request = new HTTPRequest(new Uri(BuildConfig.STApi + "UserAuth/" + loginField.text + "/" + SNetCrypto.getHashSha256(passField.text) + "/xml"), false, true, (request2, response2) =>
+        HTTPRequest request = new HTTPRequest(new Uri(BuildConfig.STApi + "UserAuth/" + Uri.EscapeDataString(loginField.text) + "/" + SNetCrypto.getHashSha256(passField.text) + "/xml"), false, true, (request2, response2) =>
         {
             try
             {

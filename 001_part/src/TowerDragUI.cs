@@ -163,7 +163,7 @@ public class TowerDragUI : MonoBehaviour
                 int tBaseId2 = gradeTrf.GetChild(0).GetComponent<Tower>().TowerBaseId;
                 int tGradeId2 = gradeTrf.GetChild(0).GetComponent<Tower>().GradeId;
 
-                if (tGradeId2 >= nextGradeId1)
+                if (tGradeId2 != nextGradeId1 - 1)
                 {
                     return;
                 }
