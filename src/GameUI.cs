@@ -30,8 +30,8 @@ private const float fpsMeasurePeriod = 0.5f;
 	/// or 2.
 	/// </summary>
 	public float normalTime = 1f;
-	private float fpsctime;
-	private bool nc2;
+	private float startupDelayEnd;
+	private bool startupDelayPassed;
 	public bool dead = false;
 
     public Text gameResumeLabel;
@@ -96,7 +96,7 @@ private const float fpsMeasurePeriod = 0.5f;
         // Time.timeScale persists across scene loads. A scene reloaded from the frozen death menu
         // would otherwise stay at 0.
         Time.timeScale = normalTime;
-		fpsctime = Time.time + 1.2f;
+		startupDelayEnd = Time.time + 1.2f;
 
         gameResumeLabel.text = GameLocalization.GetString(15);
         gameMainMenuLabel.text = GameLocalization.GetString(16);
@@ -275,15 +275,15 @@ private const float fpsMeasurePeriod = 0.5f;
         }
 
 
-     if (nc2 == true)
+     if (startupDelayPassed == true)
 		{
 			return;
 		}
 
 
-        if (Time.time > fpsctime)
+        if (Time.time > startupDelayEnd)
 		{
-             nc2 = true;
+             startupDelayPassed = true;
 
 		}
 	}

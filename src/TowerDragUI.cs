@@ -6,9 +6,9 @@ public class TowerDragUI : MonoBehaviour
 
     public int tid;
 
-    private int ltdid = -1;
+    private int shownSpotAreaTowerId = -1;
 
-    private GameObject inst;
+    private GameObject spotAreaInstance;
 
     public bool tutTowerAdded;
 
@@ -37,55 +37,55 @@ public class TowerDragUI : MonoBehaviour
             {
                 if (!hit.transform.GetComponent<TowerPlace>().consumed)
                 {
-                    if (ltdid != tid)
+                    if (shownSpotAreaTowerId != tid)
                     {
-                        GameObject todel = GameObject.Find("SpotAreaTemp");
+                        GameObject spotAreaTemp = GameObject.Find("SpotAreaTemp");
 
-                        if (todel != null)
+                        if (spotAreaTemp != null)
                         {
-                            Destroy(todel);
+                            Destroy(spotAreaTemp);
                         }
 
                         GameObject go = (GameObject)Resources.Load("Upgrades/upgrade_" + tid + "_0");
                         Transform SpotArea = go.transform.FindChild("SpotAreaDisplay");
 
-                        inst = (GameObject)Instantiate(SpotArea.gameObject);
-                        inst.name = "SpotAreaTemp";
-                        ltdid = tid;
-                        inst.GetComponent<MeshRenderer>().enabled = true;
+                        spotAreaInstance = Instantiate(SpotArea.gameObject);
+                        spotAreaInstance.name = "SpotAreaTemp";
+                        shownSpotAreaTowerId = tid;
+                        spotAreaInstance.GetComponent<MeshRenderer>().enabled = true;
                     }
 
-                    inst.GetComponent<MeshRenderer>().enabled = true;
-                    inst.transform.position = new Vector3(hit.transform.position.x, (hit.transform.position.y + 2.66f), hit.transform.position.z);
+                    spotAreaInstance.GetComponent<MeshRenderer>().enabled = true;
+                    spotAreaInstance.transform.position = new Vector3(hit.transform.position.x, (hit.transform.position.y + 2.66f), hit.transform.position.z);
                 }
                 else
                 {
-                    GameObject todel = GameObject.Find("SpotAreaTemp");
+                    GameObject spotAreaTemp = GameObject.Find("SpotAreaTemp");
 
-                    if (todel != null)
+                    if (spotAreaTemp != null)
                     {
-                        todel.GetComponent<MeshRenderer>().enabled = false;
+                        spotAreaTemp.GetComponent<MeshRenderer>().enabled = false;
                     }
                 }
             }
             else
             {
-                GameObject todel = GameObject.Find("SpotAreaTemp");
+                GameObject spotAreaTemp = GameObject.Find("SpotAreaTemp");
 
-                if (todel != null)
+                if (spotAreaTemp != null)
                 {
-                    todel.GetComponent<MeshRenderer>().enabled = false;
+                    spotAreaTemp.GetComponent<MeshRenderer>().enabled = false;
                 }
             }
         }
         else
         {
-            ltdid = -1;
-            GameObject todel = GameObject.Find("SpotAreaTemp");
+            shownSpotAreaTowerId = -1;
+            GameObject spotAreaTemp = GameObject.Find("SpotAreaTemp");
 
-            if (todel != null)
+            if (spotAreaTemp != null)
             {
-                Destroy(todel);
+                Destroy(spotAreaTemp);
             }
         }
     }
@@ -152,7 +152,7 @@ public class TowerDragUI : MonoBehaviour
                 Transform tchild = gradeTrf.GetChild(0).FindChild("upgrade_" + tBaseId + "_" + tGradeId + "(Clone)");
                 Destroy(tchild.gameObject);
                 GameObject result = (GameObject)Instantiate(Resources.Load("Upgrades/upgrade_" + tBaseId + "_" + nextGradeId));
-                result.transform.parent = gradeTrf.GetChild(0).transform;
+                result.transform.parent = gradeTrf.GetChild(0);
                 result.transform.position = gradeTrf.GetChild(0).position;
                 result.transform.localPosition = new Vector3(result.transform.localPosition.x, gradeTrf.GetChild(0).GetComponent<Tower>().posY, result.transform.localPosition.z);
                 gradeTrf.GetChild(0).GetComponent<Tower>().GradeId = nextGradeId;
@@ -180,7 +180,7 @@ public class TowerDragUI : MonoBehaviour
                 Transform tchild1 = gradeTrf.GetChild(0).FindChild("upgrade_" + tBaseId2 + "_" + tGradeId2 + "(Clone)");
                 Destroy(tchild1.gameObject);
                 GameObject result1 = (GameObject)Instantiate(Resources.Load("Upgrades/upgrade_" + tBaseId2 + "_" + nextGradeId1));
-                result1.transform.parent = gradeTrf.GetChild(0).transform;
+                result1.transform.parent = gradeTrf.GetChild(0);
                 result1.transform.position = gradeTrf.GetChild(0).position;
                 result1.transform.localPosition = new Vector3(result1.transform.localPosition.x, gradeTrf.GetChild(0).GetComponent<Tower>().posY, result1.transform.localPosition.z);
                 gradeTrf.GetChild(0).GetComponent<Tower>().GradeId = nextGradeId1;
