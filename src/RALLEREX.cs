@@ -99,60 +99,57 @@ public class RALLEREX : MonoBehaviour {
         {
             try
             {
+                // Aborted, timed-out or errored requests end here with no message to the
+                // player.
+                if (request2.State != HTTPRequestStates.Finished)
                 {
-                    // Aborted, timed-out or errored requests end here with no message to the
-                    // player.
-                    if (request2.State != HTTPRequestStates.Finished)
-                    {
-                        return;
-                    }
-
-                    if (response2.IsSuccess)
-                    {
-                        var apiResult = response2.DataAsText;
-                        var xdoc = new XmlDocument();
-                        // With a null resolver, LoadXml does not fetch external DTDs or entities
-                        // named in the reply.
-                        xdoc.XmlResolver = null;
-                        xdoc.LoadXml(apiResult);
-
-                        XmlNode root = null;
-                        // The reply is expected as <api_result> with an <error> child. A missing
-                        // node leaves root null, and the resulting exception lands in the catch
-                        // below.
-                        root = xdoc.SelectSingleNode("/api_result/error");
-                        string err = root.InnerText;
-
-                        // Any other text, including different casing, counts as failure.
-                        if (err == "false")
-                        {
-                            root = xdoc.SelectSingleNode("/api_result/display_name");
-                            string username = root.InnerText;
-                            root = xdoc.SelectSingleNode("/api_result/token");
-                            string token = root.InnerText;
-                            // The token must be stored before UpdateAccountData runs, because that
-                            // method reads it from PlayerPrefs to build its request.
-                            PlayerPrefs.SetString("st_name", username);
-                            PlayerPrefs.SetString("st_token", token);
-                            authStage.SetActive(false);
-                            accountStage.SetActive(true);
-                            UpdateAccountData(true);
-                            UpdateAccountDataDisplay();
-
-                        }
-                        else
-                        {
-                            root = xdoc.SelectSingleNode("/api_result/desc");
-                            string err_desc = root.InnerText;
-                            // The player always sees the fixed localized string 2007, never the
-                            // server's description.
-                            loginMsgBox.SetActive(true);
-                            loginMsgTxt.text = GameLocalization.GetString(2007);
-                        }
-                    }
-
-
+                    return;
                 }
+
+                if (response2.IsSuccess)
+                {
+                    var apiResult = response2.DataAsText;
+                    var xdoc = new XmlDocument();
+                    // With a null resolver, LoadXml does not fetch external DTDs or entities
+                    // named in the reply.
+                    xdoc.XmlResolver = null;
+                    xdoc.LoadXml(apiResult);
+
+                    // The reply is expected as <api_result> with an <error> child. A missing
+                    // node leaves root null, and the resulting exception lands in the catch
+                    // below.
+                    XmlNode root = xdoc.SelectSingleNode("/api_result/error");
+                    string err = root.InnerText;
+
+                    // Any other text, including different casing, counts as failure.
+                    if (err == "false")
+                    {
+                        root = xdoc.SelectSingleNode("/api_result/display_name");
+                        string username = root.InnerText;
+                        root = xdoc.SelectSingleNode("/api_result/token");
+                        string token = root.InnerText;
+                        // The token must be stored before UpdateAccountData runs, because that
+                        // method reads it from PlayerPrefs to build its request.
+                        PlayerPrefs.SetString("st_name", username);
+                        PlayerPrefs.SetString("st_token", token);
+                        authStage.SetActive(false);
+                        accountStage.SetActive(true);
+                        UpdateAccountData(true);
+                        UpdateAccountDataDisplay();
+
+                    }
+                    else
+                    {
+                        root = xdoc.SelectSingleNode("/api_result/desc");
+                        string err_desc = root.InnerText;
+                        // The player always sees the fixed localized string 2007, never the
+                        // server's description.
+                        loginMsgBox.SetActive(true);
+                        loginMsgTxt.text = GameLocalization.GetString(2007);
+                    }
+                }
+
+
             }
             catch (Exception)
             {
@@ -188,10 +185,11 @@ public class RALLEREX : MonoBehaviour {
         if (!string.IsNullOrEmpty(PlayerPrefs.GetString("st_name", string.Empty)))
         {
             UpdateAccountData(false);
-        }else{
+        }
+        else
         {
             PostInitialize(true);
-        }}
+        }
 
 
     }
@@ -209,41 +207,38 @@ public class RALLEREX : MonoBehaviour {
         {
             try
             {
+                if (request2.State != HTTPRequestStates.Finished)
                 {
-                    if (request2.State != HTTPRequestStates.Finished)
+                    return;
+                }
+
+                if (response2.IsSuccess)
+                {
+                    var apiResult = response2.DataAsText;
+                    var xdoc = new XmlDocument();
+                    xdoc.XmlResolver = null;
+                    xdoc.LoadXml(apiResult);
+
+                    XmlNode root = xdoc.SelectSingleNode("/api_result/error");
+                    string err = root.InnerText;
+
+                    if (err == "false")
                     {
-                        return;
+                        root = xdoc.SelectSingleNode("/api_result/date");
+                        string date = root.InnerText;
+                        root = xdoc.SelectSingleNode("/api_result/title");
+                        string title = SNetCrypto.DecodeString(root.InnerText);
+                        root = xdoc.SelectSingleNode("/api_result/short_content");
+                        // UI Text does not turn <br> into a line break, so the tags are
+                        // replaced with CRLF.
+                        string content = SNetCrypto.DecodeString(root.InnerText).Replace("<br>", "\r\n");
+                        string newsStr = date + " - " + title + "\r\n\r\n" + content;
+                        newsContent.text = newsStr;
                     }
-
-                    if (response2.IsSuccess)
-                    {
-                        var apiResult = response2.DataAsText;
-                        var xdoc = new XmlDocument();
-                        xdoc.XmlResolver = null;
-                        xdoc.LoadXml(apiResult);
-
-                        XmlNode root = null;
-                        root = xdoc.SelectSingleNode("/api_result/error");
-                        string err = root.InnerText;
-
-                        if (err == "false")
-                        {
-                            root = xdoc.SelectSingleNode("/api_result/date");
-                            string date = root.InnerText;
-                            root = xdoc.SelectSingleNode("/api_result/title");
-                            string title = SNetCrypto.DecodeString(root.InnerText);
-                            root = xdoc.SelectSingleNode("/api_result/short_content");
-                            // UI Text does not turn <br> into a line break, so the tags are
-                            // replaced with CRLF.
-                            string content = SNetCrypto.DecodeString(root.InnerText).Replace("<br>", "\r\n");
-                            string newsStr = date + " - " + title + "\r\n\r\n" + content;
-                            newsContent.text = newsStr;
-                        }
-
-                    }
-
 
                 }
+
+
             }
             catch (Exception)
             {
@@ -264,12 +259,13 @@ public class RALLEREX : MonoBehaviour {
         {
             authStage.SetActive(true);
             accountStage.SetActive(false);
-        }else{
+        }
+        else
         {
             HideMain();
             accountStage.SetActive(true);
             UpdateAccountDataDisplay();
-        }}
+        }
 
     }
 
@@ -321,89 +317,84 @@ public class RALLEREX : MonoBehaviour {
         {
             try
             {
+                if (request2.State != HTTPRequestStates.Finished)
                 {
-                    if (request2.State != HTTPRequestStates.Finished)
-                    {
-                        return;
-                    }
-
-                    if (response2.IsSuccess)
-                    {
-                        var apiResult = response2.DataAsText;
-                        var xdoc = new XmlDocument();
-                        xdoc.XmlResolver = null;
-                        xdoc.LoadXml(apiResult);
-
-                        XmlNode root = null;
-                        root = xdoc.SelectSingleNode("/api_result/error");
-                        string err = root.InnerText;
-
-                        if (err == "false")
-                        {
-                            root = xdoc.SelectSingleNode("/api_result/display_name");
-                            string username = root.InnerText;
-                            PlayerPrefs.SetString("st_name", username);
-                            root = xdoc.SelectSingleNode("/api_result/avatar");
-                            string ava = root.InnerText;
-                            PlayerPrefs.SetString("st_avatar", ava);
-                            // The account stage appears before the avatar arrives. The avatar
-                            // callback refreshes the display again when the image lands.
-                            if (!JustData)
-                            {
-                                PostInitialize(false);
-                            }
-
-                            HTTPRequest request_ava = new HTTPRequest(new Uri(BuildConfig.STAvatars + PlayerPrefs.GetString("st_avatar", "default")), true, false, (request3, response3) =>
-                            {
-                                try
-                                {
-                                    {
-                                        if (request3.State != HTTPRequestStates.Finished)
-                                        {
-                                            return;
-                                        }
-
-                                        if (response3.IsSuccess)
-                                        {
-                                            Texture2D result_tex = response3.DataAsTexture2D;
-                                            // The sprite spans the whole texture with its pivot at
-                                            // the centre. It is stored statically so later scenes
-                                            // use it without downloading again.
-                                            STUserAvatar = Sprite.Create(result_tex, new Rect(0, 0, result_tex.width, result_tex.height), new Vector2(0.5f, 0.5f));
-                                            UpdateAccountDataDisplay();
-
-                                        }
-                                    }
-                                }
-                                catch (Exception)
-                                {
-
-                                }
-                            });
-                            // Allows up to 5 redirects from the image host. UseAlternateSSL makes
-                            // BestHTTP use its own TLS implementation instead of the platform's.
-                            request_ava.MaxRedirects = 5;
-                            request_ava.UseAlternateSSL = true;
-                            request_ava.Send();
-
-                            if (!JustData)
-                            {
-                                UpdateAccountDataDisplay();
-                            }
-                        }
-                        else
-                        {
-                            root = xdoc.SelectSingleNode("/api_result/desc");
-                            string err_desc = root.InnerText;
-                            if (!JustData)
-                            {
-                                PostInitialize(true);
-                            }
-                        }
-                    }
-
-
+                    return;
                 }
+
+                if (response2.IsSuccess)
+                {
+                    var apiResult = response2.DataAsText;
+                    var xdoc = new XmlDocument();
+                    xdoc.XmlResolver = null;
+                    xdoc.LoadXml(apiResult);
+
+                    XmlNode root = xdoc.SelectSingleNode("/api_result/error");
+                    string err = root.InnerText;
+
+                    if (err == "false")
+                    {
+                        root = xdoc.SelectSingleNode("/api_result/display_name");
+                        string username = root.InnerText;
+                        PlayerPrefs.SetString("st_name", username);
+                        root = xdoc.SelectSingleNode("/api_result/avatar");
+                        string ava = root.InnerText;
+                        PlayerPrefs.SetString("st_avatar", ava);
+                        // The account stage appears before the avatar arrives. The avatar
+                        // callback refreshes the display again when the image lands.
+                        if (!JustData)
+                        {
+                            PostInitialize(false);
+                        }
+
+                        HTTPRequest request_ava = new HTTPRequest(new Uri(BuildConfig.STAvatars + PlayerPrefs.GetString("st_avatar", "default")), true, false, (request3, response3) =>
+                        {
+                            try
+                            {
+                                if (request3.State != HTTPRequestStates.Finished)
+                                {
+                                    return;
+                                }
+
+                                if (response3.IsSuccess)
+                                {
+                                    Texture2D result_tex = response3.DataAsTexture2D;
+                                    // The sprite spans the whole texture with its pivot at
+                                    // the centre. It is stored statically so later scenes
+                                    // use it without downloading again.
+                                    STUserAvatar = Sprite.Create(result_tex, new Rect(0, 0, result_tex.width, result_tex.height), new Vector2(0.5f, 0.5f));
+                                    UpdateAccountDataDisplay();
+
+                                }
+                            }
+                            catch (Exception)
+                            {
+
+                            }
+                        });
+                        // Allows up to 5 redirects from the image host. UseAlternateSSL makes
+                        // BestHTTP use its own TLS implementation instead of the platform's.
+                        request_ava.MaxRedirects = 5;
+                        request_ava.UseAlternateSSL = true;
+                        request_ava.Send();
+
+                        if (!JustData)
+                        {
+                            UpdateAccountDataDisplay();
+                        }
+                    }
+                    else
+                    {
+                        root = xdoc.SelectSingleNode("/api_result/desc");
+                        string err_desc = root.InnerText;
+                        if (!JustData)
+                        {
+                            PostInitialize(true);
+                        }
+                    }
+                }
+
+
             }
             catch (Exception)
             {
@@ -439,35 +430,33 @@ public class RALLEREX : MonoBehaviour {
         {
             try
             {
+                if (request2.State != HTTPRequestStates.Finished)
                 {
-                    if (request2.State != HTTPRequestStates.Finished)
+                    return;
+                }
+
+                if (response2.IsSuccess)
+                {
+
+                    List<IRecordInfo> records = new List<IRecordInfo>();
+
+                    string plainResult = response2.DataAsText;
+                    string[] res = plainResult.Split(';');
+                    foreach (var s in res)
                     {
-                        return;
-                    }
-
-                    if (response2.IsSuccess)
-                    {
-
-                        List<IRecordInfo> records = new List<IRecordInfo>();
-
-                        string plainResult = response2.DataAsText;
-                        string[] res = plainResult.Split(';');
-                        foreach (var s in res)
+                        if (s!= string.Empty)
                         {
-                            if (s!= string.Empty)
-                            {
-                                IRecordInfo recordInstance = new IRecordInfo();
-                                string[] record = s.Split(',');
-                                recordInstance.place = System.Int32.Parse(record[0]);
-                                recordInstance.display_name = record[1];
-                                recordInstance.score = System.Int32.Parse(record[2]);
-                                records.Add(recordInstance);
-                            }
-                           
+                            IRecordInfo recordInstance = new IRecordInfo();
+                            string[] record = s.Split(',');
+                            recordInstance.place = int.Parse(record[0]);
+                            recordInstance.display_name = record[1];
+                            recordInstance.score = int.Parse(record[2]);
+                            records.Add(recordInstance);
                         }
-                        // An empty body still calls back, with an empty list.
-                        recordCallback(records);
+                           
                     }
+                    // An empty body still calls back, with an empty list.
+                    recordCallback(records);
                 }
             }
             catch
@@ -493,35 +482,32 @@ public class RALLEREX : MonoBehaviour {
         {
             try
             {
+                if (request2.State != HTTPRequestStates.Finished)
                 {
-                    if (request2.State != HTTPRequestStates.Finished)
-                    {
-                        return;
-                    }
-
-                    if (response2.IsSuccess)
-                    {
-                        var apiResult = response2.DataAsText;
-                        var xdoc = new XmlDocument();
-                        xdoc.XmlResolver = null;
-                        xdoc.LoadXml(apiResult);
-
-                        XmlNode root = null;
-                        root = xdoc.SelectSingleNode("/api_result/error");
-                        string err = root.InnerText;
-
-                        if (err == "false")
-                        {
-
-                            root = xdoc.SelectSingleNode("/api_result/data");
-                            string data = root.InnerText;
-                            cloudCallback(data);
-                        }
-                        
-                    }
-
-
+                    return;
                 }
+
+                if (response2.IsSuccess)
+                {
+                    var apiResult = response2.DataAsText;
+                    var xdoc = new XmlDocument();
+                    xdoc.XmlResolver = null;
+                    xdoc.LoadXml(apiResult);
+
+                    XmlNode root = xdoc.SelectSingleNode("/api_result/error");
+                    string err = root.InnerText;
+
+                    if (err == "false")
+                    {
+
+                        root = xdoc.SelectSingleNode("/api_result/data");
+                        string data = root.InnerText;
+                        cloudCallback(data);
+                    }
+                        
+                }
+
+
             }
             catch
             {
