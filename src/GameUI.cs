@@ -192,11 +192,6 @@ private const float fpsMeasurePeriod = 0.5f;
                 }
             }
         }
-
-
-        return;
-
-
     }
 
     public void Click()
